@@ -966,6 +966,8 @@ namespace DatabaseAssessmentTool
 
         private void registerToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            Registration registration = new Registration();
+            registration.ShowDialog(this);
         }
 
         #region Windows Form Designer generated code

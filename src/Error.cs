@@ -16,6 +16,17 @@ namespace DatabaseAssessmentTool
 		#endregion
 
 		#region Public Properties
+		private string _reportText;
+
+		/// <summary>
+		/// The report that Send Report sends, as Show Report Information shows it.
+		/// </summary>
+		public string Report
+		{
+			get { return _reportText; }
+			set { _reportText = value; }
+		}
+
 		/// <summary>
 		/// True when "Include Screenshot" is left checked; the box starts checked.
 		/// </summary>
@@ -28,6 +39,10 @@ namespace DatabaseAssessmentTool
 		#region Event Handlers
 		private void _showReport_Click(object sender, EventArgs e)
 		{
+			ShowScript viewer = new ShowScript();
+			viewer.Text = "Report Information";
+			viewer.Script = _reportText;
+			viewer.ShowDialog(this);
 		}
 		#endregion
 	}

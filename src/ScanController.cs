@@ -69,7 +69,11 @@ namespace DatabaseAssessmentTool {
         public void StartScan(DBDatabaseInstance database, INodeDataLocator locator) {
             _locator = locator;
             _databaseInstance = database;
-            throw new ApplicationException("Test");
+            _worker = new System.ComponentModel.BackgroundWorker();
+            _worker.WorkerSupportsCancellation = true;
+            _worker.DoWork += new System.ComponentModel.DoWorkEventHandler(worker_DoWork);
+            _worker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            _worker.RunWorkerAsync();
         }
 
         public void StopScan() {
@@ -100,10 +104,11 @@ namespace DatabaseAssessmentTool {
                         FetchData("indexes", schemaInfo, _SqlGetIndexes, cn, ref progress, 10);
                         FetchData("columns", schemaInfo, _SqlGetColumns, cn, ref progress, 10);
                         FetchData("storedProcedures", schemaInfo, _SqlGetSprocs, cn, ref progress, 10);
-                        // Leaves the last 90 points of progress to the per-column samples. With
-                        // 200 columns this gives 90 / 200 = 0, so progress stops rising during
-                        // sampling. Max(1, ...) avoids dividing by zero when no columns come back.
-                        int increment = (90 / Math.Max(1, schemaInfo.Tables["columns"].Rows.Count));
+                        // Leaves the next 58 points of progress to the per-column samples, so the
+                        // bar ends at 99 before parsing and never passes 100. With 200 columns this
+                        // gives 58 / 200 = 0, so progress stops rising during sampling. Max(1, ...)
+                        // avoids dividing by zero when no columns come back.
+                        int increment = (58 / Math.Max(1, schemaInfo.Tables["columns"].Rows.Count));
 
                         foreach (DataRow row in schemaInfo.Tables["columns"].Rows) {    // Look for columns we want samples of
                             // Cancelling stops the sampling loop, but the fetches already done

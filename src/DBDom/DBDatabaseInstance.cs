@@ -247,9 +247,9 @@ namespace DatabaseAssessmentTool.DBDom
 
             // Second pass resolves foreign keys to tables loaded after the referencing one; a
             // target still missing throws.
-            foreach (DBTable table in this._tables.Values)
+            foreach (DBTable loadedTable in this._tables.Values)
             {
-                foreach (DBColumn column in table.Columns.Values)
+                foreach (DBColumn column in loadedTable.Columns.Values)
                 {
                     if (column.ForeignKey != null && column.ForeignKey.Column == null)
                     {

@@ -100,9 +100,9 @@ namespace DatabaseAssessmentTool.Fixes
             Issues.EnumTypeIssue info = (Issues.EnumTypeIssue)IssueSource;
             foreach (EnumTypesTest.EnumerationSuggestion suggest in info.Suggestions)
             {
-                // The list holds names while the cast expects a DBColumnType. The first suggestion
-                // whose DBType equals the selection wins, and the loop stops there.
-                if (suggest.DBType == (DBColumnType)slect.List.SelectedItem)
+                // The list holds the suggestions' names. The first suggestion whose name equals
+                // the selection wins, and the loop stops there.
+                if (suggest.Name == (string)slect.List.SelectedItem)
                 {
                     _dataType = suggest.DBType;
                     MakeSuggestedList(suggest);

@@ -11,6 +11,7 @@ namespace DatabaseAssessmentTool.Tests
 	/// Reports a critical issue wherever a stored-procedure parameter is compared with, or assigned
 	/// to, something whose type differs from the parameter's declared type.
 	/// </summary>
+	[DBTest]
 	public class SprocParameterTypeTests : TestBase
 	{
 		#region Constructor
