@@ -32,34 +32,40 @@ namespace SqlServerStandIn
                 Console.Error.WriteLine("Usage: SqlServerStandIn.exe <port> <database script.sql> [...]");
                 Environment.Exit(2);
             }
-            TdsServer server = new TdsServer();
-            for (int i = 1; i < args.Length; i++)
-            {
-                StandInDatabase database = new StandInDatabase(args[i]);
-                server._databases[database.Name] = database;
-                Console.WriteLine("Serving database {0}", database.Name);
-            }
-            server.Start(int.Parse(args[0]));
+            string[] scripts = new string[args.Length - 1];
+            Array.Copy(args, 1, scripts, 0, scripts.Length);
+            Start(int.Parse(args[0]), scripts);
             Console.WriteLine("Listening on 127.0.0.1:{0}", args[0]);
             Thread.Sleep(Timeout.Infinite);
         }
 
-        public void Start(int port)
+        /// <summary>
+        /// Serves one database a script on the loopback port, in the background.
+        /// </summary>
+        public static TdsServer Start(int port, params string[] scripts)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
+            TdsServer server = new TdsServer();
+            foreach (string script in scripts)
+            {
+                StandInDatabase database = new StandInDatabase(script);
+                server._databases[database.Name] = database;
+                Console.WriteLine("Serving database {0}", database.Name);
+            }
+            server._listener = new TcpListener(IPAddress.Loopback, port);
+            server._listener.Start();
             Thread accept = new Thread(delegate()
             {
                 while (true)
                 {
-                    TcpClient client = _listener.AcceptTcpClient();
-                    Thread session = new Thread(delegate() { Serve(client); });
+                    TcpClient client = server._listener.AcceptTcpClient();
+                    Thread session = new Thread(delegate() { server.Serve(client); });
                     session.IsBackground = true;
                     session.Start();
                 }
             });
             accept.IsBackground = true;
             accept.Start();
+            return server;
         }
 
         private void Serve(TcpClient client)
