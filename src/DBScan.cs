@@ -495,7 +495,11 @@ namespace DatabaseAssessmentTool
             }
 
             // Process.Start with a file path opens it in the program associated with .htm files.
-            Process.Start(fileName);
+            // Mono's shell execute does not open documents, so on Unix the desktop's xdg-open does.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + fileName + "\"");
+            else
+                Process.Start(fileName);
         }
 
         private void _select_Click(object sender, EventArgs e)
