@@ -63,34 +63,24 @@ namespace DatabaseAssessmentTool.Fixes
         {
             _prompt.Text = string.Format("Select a foreign key reference for {0}.{1}:", _baseColumn.Table.Name, _baseColumn.Name);
             _tables.Items.Clear();
-            int idx = -1;
             foreach (DBTable table in _issue.Database.Tables.Values)
             {
                 if (table.Name != _baseColumn.Table.Name)
-                {
-                    int ii = _tables.Items.Add(table.Name);
-                    if (table.Name == _refTable.Name)
-                        idx = ii;
-                }
+                    _tables.Items.Add(table.Name);
             }
-            // Setting the index raises SelectedIndexChanged, which fills the column list for the
-            // chosen table.
-            _tables.SelectedIndex = idx;
+            // The list is sorted, so an item's index is known only once all are added. Setting the
+            // index raises SelectedIndexChanged, which fills the column list for the chosen table.
+            _tables.SelectedIndex = _tables.Items.IndexOf(_refTable.Name);
         }
 
         private void _tables_SelectedIndexChanged(object sender, EventArgs e)
         {
             _columns.Items.Clear();
-            int pkidx = -1;
             foreach (DBColumn column in _issue.Database.Tables[_tables.Text].Columns.Values)
-            {
-                int ii = _columns.Items.Add(column.Name);
-                // Preselects the column named like RefTable's primary key column, so RefTable must
-                // have a primary key. With no match, no column is selected.
-                if (column.Name == _refTable.PrimaryKey.Column.Name)
-                    pkidx = ii;
-            }
-            _columns.SelectedIndex = pkidx;
+                _columns.Items.Add(column.Name);
+            // Preselects the column named like RefTable's primary key column, so RefTable must
+            // have a primary key. With no match, no column is selected.
+            _columns.SelectedIndex = _columns.Items.IndexOf(_refTable.PrimaryKey.Column.Name);
         }
 
         #region Windows Designer Code
