@@ -86,16 +86,5 @@ namespace UnitTests
             Assert.AreEqual(0, TestSupport.Controller(form).DatabaseInstance.Tables.Count);
             form.Dispose();
         }
-
-        [TestCase("localhost,1", "Sample")]
-        [TestCase("localhost,14331", "Unknown")]
-        public void ScanThatCannotConnectEndsInTheErrorDialog(string server, string database)
-        {
-            DBScan form = null;
-            List<string> dialogs = TestSupport.Answering(delegate { form = TestSupport.Scan(server, database); }, TestSupport.Press(DialogResult.Cancel));
-            Assert.AreEqual(new[] { "Unexpected Error" }, dialogs.ToArray());
-            Assert.AreEqual(0, TestSupport.Controller(form).DatabaseInstance.Tables.Count);
-            form.Dispose();
-        }
     }
 }

@@ -112,7 +112,7 @@ namespace UnitTests
             {
                 foreach (Form open in Application.OpenForms)
                 {
-                    if (known.Contains(open) || !open.Visible) continue;
+                    if (known.Contains(open) || !open.Visible || open is DBScan) continue;
                     known.Add(open);
                     seen.Add(open.Text);
                     if (pending.Count > 0) pending.Dequeue()(open);

@@ -18,7 +18,14 @@ namespace DatabaseAssessmentTool
     {
         public static void HandleException(string where, Exception ex, bool showDialog)
         {
-            Form owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            // The main window once it shows, else the first window open.
+            Form owner = null;
+            foreach (Form open in Application.OpenForms)
+            {
+                if (!open.IsHandleCreated) continue;
+                if (open is DBScan && open.Visible) { owner = open; break; }
+                if (owner == null) owner = open;
+            }
             if (owner != null && owner.InvokeRequired)
             {
                 owner.Invoke((MethodInvoker)delegate { HandleException(where, ex, showDialog); });

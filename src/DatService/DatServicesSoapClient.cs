@@ -43,10 +43,25 @@ namespace DatabaseAssessmentTool.DatService
             return base.Channel.CheckVersion(request);
         }
         
+        /// <summary>
+        /// Makes the call without the caller's synchronization context: on a Windows Forms thread,
+        /// Mono's channel at times waits for it until the call times out.
+        /// </summary>
+        private static T WithoutSynchronizationContext<T>(System.Func<T> call) {
+            System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try {
+                return call();
+            }
+            finally {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+        
         public bool CheckVersion(string version) {
             CheckVersionRequest inValue = new CheckVersionRequest();
             inValue.version = version;
-            CheckVersionResponse retVal = ((DatServicesSoap)(this)).CheckVersion(inValue);
+            CheckVersionResponse retVal = WithoutSynchronizationContext(() => ((DatServicesSoap)(this)).CheckVersion(inValue));
             return retVal.CheckVersionResult;
         }
         
@@ -58,7 +73,7 @@ namespace DatabaseAssessmentTool.DatService
             LogErrorRequest inValue = new LogErrorRequest();
             inValue.report = report;
             inValue.screenshot = screenshot;
-            ((DatServicesSoap)(this)).LogError(inValue);
+            WithoutSynchronizationContext(() => ((DatServicesSoap)(this)).LogError(inValue));
         }
     }
 }

@@ -74,6 +74,7 @@ namespace DatServiceStandIn
                     reply = string.Format("<s:Fault><faultcode>s:Client</faultcode><faultstring>{0}</faultstring></s:Fault>", SecurityElement(ex.Message));
                 }
                 byte[] body = Encoding.UTF8.GetBytes(string.Format("<s:Envelope xmlns:s=\"{0}\"><s:Body>{1}</s:Body></s:Envelope>", SoapNamespace, reply));
+                context.Response.KeepAlive = false;
                 context.Response.ContentType = "text/xml; charset=utf-8";
                 context.Response.ContentLength64 = body.Length;
                 context.Response.OutputStream.Write(body, 0, body.Length);
