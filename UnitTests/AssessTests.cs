@@ -65,7 +65,7 @@ namespace UnitTests
 
             showCritical.PerformClick();
             Assert.IsNull(critical.Tag);
-            Assert.IsFalse(DatabaseNode(form).Nodes.Contains((TreeNode)clean.Tag) == false);
+            Assert.IsTrue(DatabaseNode(form).Nodes.Contains((TreeNode)clean.Tag));
             showNone.PerformClick();
             Assert.IsNull(clean.Tag);
             showCritical.PerformClick();
@@ -128,7 +128,6 @@ namespace UnitTests
         private static List<string> StrongTypes(DBColumn column)
         {
             StrongTypingTest test = new StrongTypingTest();
-            test.DatabaseInstance = column.Table.Database ?? new DBDatabaseInstance();
             List<string> types = new List<string>();
             test.IssueFound += delegate(IssueBase issue)
             {
