@@ -61,13 +61,10 @@ namespace UnitTests
         public void ManyCharacterColumnsKeepTheProgressWithinRange()
         {
             // Text has character columns only, which drove the bar past 100.
-            TestSupport.StartSqlServer();
-            DBScan form = new DBScan();
-            IntPtr handle = form.Handle;
             int highest = 0;
-            TestSupport.Call(form, "StartScan", "localhost," + TestSupport.SqlPort, "Text", false, "sa", "secret");
+            DBScan form = TestSupport.StartScan("localhost," + TestSupport.SqlPort, "Text");
             TestSupport.Controller(form).StatusUpdated += delegate(string msg, int progress) { highest = Math.Max(highest, progress); };
-            TestSupport.WaitFor(delegate { return TestSupport.Get<ToolStripButton>(form, "_select").Enabled; });
+            TestSupport.WaitForScan(form);
             Assert.AreEqual("Finished", TestSupport.Get<ToolStripStatusLabel>(form, "_statusText").Text);
             Assert.AreEqual(100, highest);
             form.Dispose();
@@ -76,12 +73,9 @@ namespace UnitTests
         [Test]
         public void CancelStopsTheScanBeforeTheTreeIsFilled()
         {
-            TestSupport.StartSqlServer();
-            DBScan form = new DBScan();
-            IntPtr handle = form.Handle;
-            TestSupport.Call(form, "StartScan", "localhost," + TestSupport.SqlPort, "Sample", false, "sa", "secret");
+            DBScan form = TestSupport.StartScan("localhost," + TestSupport.SqlPort, "Sample");
             TestSupport.Call(form, "_cancel_Click", null, EventArgs.Empty);
-            TestSupport.WaitFor(delegate { return TestSupport.Get<ToolStripButton>(form, "_select").Enabled; });
+            TestSupport.WaitForScan(form);
             Assert.AreEqual("Cancelled", TestSupport.Get<ToolStripStatusLabel>(form, "_statusText").Text);
             Assert.AreEqual(0, TestSupport.Controller(form).DatabaseInstance.Tables.Count);
             form.Dispose();

@@ -51,12 +51,26 @@ namespace UnitTests
         /// </summary>
         public static DBScan Scan(string server, string database)
         {
+            DBScan form = StartScan(server, database);
+            WaitForScan(form);
+            return form;
+        }
+
+        /// <summary>
+        /// The main form with its scan started, not waited for.
+        /// </summary>
+        public static DBScan StartScan(string server, string database)
+        {
             StartSqlServer();
             DBScan form = new DBScan();
             IntPtr handle = form.Handle;
             Call(form, "StartScan", server, database, false, "sa", "secret");
-            WaitFor(delegate { return Get<ToolStripButton>(form, "_select").Enabled; });
             return form;
+        }
+
+        public static void WaitForScan(DBScan form)
+        {
+            WaitFor(delegate { return Get<ToolStripButton>(form, "_select").Enabled; });
         }
 
         public static DBScan Scan(string database)

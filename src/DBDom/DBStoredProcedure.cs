@@ -49,7 +49,6 @@ namespace DatabaseAssessmentTool.DBDom
             }
             catch (ParseException ex)
             {
-                _declarations.Clear();
                 SprocParseIssue issue = new SprocParseIssue(this, string.Format("Could not parse line {0}: {1}", ex.Line, ex.Message),
                     "The procedure's text could not be read, so its parameters were not checked.", IssueBase.IssueSeverity.Minor);
                 issue.Database = database;

@@ -18,9 +18,7 @@ namespace SqlServerStandIn
 {
     public class TdsServer
     {
-        private const byte PacketSqlBatch = 0x01, PacketRpc = 0x03, PacketReply = 0x04, PacketAttention = 0x06, PacketLogin = 0x10, PacketPrelogin = 0x12;
-        private const int PacketSize = 4096;
-        private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        private const byte PacketSqlBatch = 0x01, PacketAttention = 0x06, PacketLogin = 0x10, PacketPrelogin = 0x12;
 
         private Dictionary<string, StandInDatabase> _databases = new Dictionary<string, StandInDatabase>(StringComparer.OrdinalIgnoreCase);
         private TcpListener _listener;
@@ -161,8 +159,8 @@ namespace SqlServerStandIn
                 return null;
             }
             reply.EnvChange(1, database.Name, "master");
-            reply.EnvChangeBytes(7, Collation);
-            reply.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
+            reply.EnvChangeBytes(7, TokenWriter.Collation);
+            reply.EnvChange(4, TokenWriter.PacketSize.ToString(), TokenWriter.PacketSize.ToString());
             reply.LoginAck();
             reply.Done(0, 0, 0);
             return database;

@@ -11,7 +11,8 @@ namespace SqlServerStandIn
     public class TokenWriter
     {
         private const byte TypeIntN = 0x26, TypeFloatN = 0x6D, TypeNVarChar = 0xE7, TypeVarBinary = 0xA5;
-        private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        public const int PacketSize = 4096;
+        public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         private MemoryStream _data = new MemoryStream();
         private BinaryWriter _writer;
@@ -35,7 +36,7 @@ namespace SqlServerStandIn
             byte packetId = 1;
             do
             {
-                int length = Math.Min(4096 - 8, data.Length - offset);
+                int length = Math.Min(PacketSize - 8, data.Length - offset);
                 bool last = offset + length >= data.Length;
                 byte[] packet = new byte[length + 8];
                 packet[0] = 0x04;
