@@ -239,6 +239,8 @@ namespace DatabaseAssessmentTool
 
             _treeSplitContainer.Panel2Collapsed = true;
             _issuesFilter.Visible = false;
+            // Mono lays a ToolStrip out again only when asked, after its items are shown or hidden.
+            _menuToolbar.PerformLayout();
 
             // clear the current nodes.
             _resultsTree.Nodes.Clear();
@@ -718,6 +720,8 @@ namespace DatabaseAssessmentTool
 
             // The filter bar and issues panel appear only after an assessment.
             _issuesFilter.Visible = true;
+            _menuToolbar.PerformLayout();
+            _issuesFilter.PerformLayout();
             _treeSplitContainer.Size = new Size(_treeSplitContainer.Size.Width, (_statusContainer.Top - 12) - _treeSplitContainer.Top);
             _treeSplitContainer.Panel2Collapsed = false;
         }
