@@ -730,36 +730,46 @@ namespace DatabaseAssessmentTool
 
         private void _showIssuesNone_Click(object sender, EventArgs e)
         {
+            // Mono's TreeView can misplace its rows when nodes are removed outside
+            // BeginUpdate/EndUpdate.
+            _resultsTree.BeginUpdate();
             // The buttons use CheckOnClick, so Checked already holds the new state when Click
             // runs.
             if (_showIssuesNone.Checked)
                 ShowTreeNodes(IssueBase.IssueSeverity.None);
             else
                 HideTreeNodes(_databaseNode, IssueBase.IssueSeverity.None);
+            _resultsTree.EndUpdate();
         }
 
         private void _showIssuesMinor_Click(object sender, EventArgs e)
         {
+            _resultsTree.BeginUpdate();
             if (_showIssuesMinor.Checked)
                 ShowTreeNodes(IssueBase.IssueSeverity.Minor);
             else
                 HideTreeNodes(_databaseNode, IssueBase.IssueSeverity.Minor);
+            _resultsTree.EndUpdate();
         }
 
         private void _showIssuesIntermediate_Click(object sender, EventArgs e)
         {
+            _resultsTree.BeginUpdate();
             if(_showIssuesIntermediate.Checked)
                 ShowTreeNodes(IssueBase.IssueSeverity.Intermediate);
             else
                 HideTreeNodes(_databaseNode, IssueBase.IssueSeverity.Intermediate);
+            _resultsTree.EndUpdate();
         }
 
         private void _showIssuesCritical_Click(object sender, EventArgs e)
         {
+            _resultsTree.BeginUpdate();
             if (_showIssuesCritical.Checked)
                 ShowTreeNodes(IssueBase.IssueSeverity.Critical);
             else
                 HideTreeNodes(_databaseNode, IssueBase.IssueSeverity.Critical);
+            _resultsTree.EndUpdate();
         }
 
         /// <summary>
