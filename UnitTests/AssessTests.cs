@@ -35,9 +35,12 @@ namespace UnitTests
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Category"]), "Intermediate: Primary key is not clustered");
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Customer"].Columns["RegionID"]), "Intermediate: Possible foreign key of Region");
             CollectionAssert.AreEquivalent(new[] { "Intermediate: Possible foreign key of Account", "Critical: Potential foreign key must be the same type",
-                "Critical: Field data appears to be of a stronger type." }, TestSupport.IssueNames(tables["Orders"].Columns["AccountID"]));
+                "Critical: Field data appears to be of a stronger type.", "Intermediate: Field data appears to be an enumeration." }, TestSupport.IssueNames(tables["Orders"].Columns["AccountID"]));
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Account"].Columns["Owner"]), "Minor: Foreign key name does not match reference");
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Invoice"]), "Intermediate: Potential foreign key loop with [dbo].[Customer].[CustomerID]");
+            // Two links to one table make no loop, and a key named like another table's key is no foreign key.
+            CollectionAssert.IsEmpty(tables["Transfer"].Issues);
+            CollectionAssert.IsEmpty(tables["Transfer"].Columns["ID"].Issues);
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Customer"].Columns["Active"]), "Minor: Boolean column does not start with \"Is\" or \"Has\".");
             CollectionAssert.IsEmpty(tables["Customer"].Columns["IsActive"].Issues);
             CollectionAssert.Contains(TestSupport.IssueNames(tables["Notes"].Columns["Created"]), "Minor: Date column does not end with \"Date\" or \"Time\".");

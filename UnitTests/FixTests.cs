@@ -33,10 +33,10 @@ namespace UnitTests
         }
 
         /// <summary>
-        /// Resolves the element's issue from the grid's fix column, as the grid's click does,
-        /// answering the fix's dialogs; returns the script as Show Script shows it.
+        /// Clicks the fix column of the element's issue, as the grid's click does, answering the
+        /// fix's dialogs.
         /// </summary>
-        private string Fix(DBElement element, string description, Action<Form> answer = null)
+        private void ClickFix(DBElement element, string description, Action<Form> answer)
         {
             TestSupport.Get<TreeView>(_form, "_resultsTree").SelectedNode = (TreeNode)element.Tag;
             DataGridView grid = TestSupport.Get<DataGridView>(_form, "_issuesGrid");
@@ -47,13 +47,22 @@ namespace UnitTests
             int fixColumn = TestSupport.Get<DataGridViewColumn>(_form, "_fixColumn").Index;
             TestSupport.Answering(delegate { TestSupport.Call(_form, "_issuesGrid_CellClick", grid, new DataGridViewCellEventArgs(fixColumn, row)); },
                 answer == null ? new Action<Form>[0] : new[] { answer });
+        }
+
+        /// <summary>
+        /// Resolves the element's issue from the grid's fix column; returns the script as Show
+        /// Script shows it.
+        /// </summary>
+        private string Fix(DBElement element, string description, Action<Form> answer = null)
+        {
+            ClickFix(element, description, answer);
             CollectionAssert.DoesNotContain(TestSupport.IssueNames(element), description, "The issue stays on its node");
             Assert.IsTrue(TestSupport.Get<ToolStripButton>(_form, "_showScript").Enabled);
             string script = null;
             TestSupport.Answering(delegate { TestSupport.Call(_form, "_showScript_Click", null, EventArgs.Empty); },
                 delegate(Form shown) { script = ((ShowScript)shown).Script; shown.Close(); });
             StringAssert.StartsWith("-- -- --", script);
-            StringAssert.Contains("USE Rules", script);
+            StringAssert.Contains("USE [Rules]", script);
             return script;
         }
 
@@ -88,8 +97,10 @@ namespace UnitTests
         public void PrimaryKeyIdentity()
         {
             string script = Fix(Table("Region"), "Primary key is not an identity");
-            StringAssert.Contains("ALTER TABLE [dbo].[Region] ADD COLUMN [TMP_RegionID] int NULL IDENTITY(1000,1)", script);
-            StringAssert.Contains("EXEC sp_rename @objname='RegionID', @newname='RegionID_Old', @objtype='COLUMN'", script);
+            StringAssert.Contains("ALTER TABLE [dbo].[Region] ADD [TMP_RegionID] int NOT NULL IDENTITY(1000,1)", script);
+            StringAssert.Contains("ALTER TABLE [dbo].[Region] ALTER COLUMN [TMP_RegionID] int NOT NULL", script);
+            StringAssert.Contains("EXEC sp_rename @objname='[dbo].[Region].[RegionID]', @newname='RegionID_Old', @objtype='COLUMN'", script);
+            StringAssert.Contains("EXEC sp_rename @objname='[dbo].[Region].[TMP_RegionID]', @newname='RegionID', @objtype='COLUMN'", script);
         }
 
         [Test]
@@ -97,6 +108,19 @@ namespace UnitTests
         {
             string script = Fix(Table("Customer").Columns["RegionID"], "Possible foreign key of Region", TestSupport.Press(DialogResult.OK));
             StringAssert.Contains("ALTER TABLE [Rules].[dbo].[Customer] WITH CHECK ADD CONSTRAINT [FK_Customer_Region] FOREIGN KEY([RegionID]) REFERENCES [Rules].[dbo].[Region] ([RegionID]) ON DELETE NO ACTION", script);
+        }
+
+        [Test]
+        public void ForeignKeyToATableWithoutTheKeyColumnIsNotMade()
+        {
+            DBColumn column = Table("Customer").Columns["RegionID"];
+            ClickFix(column, "Possible foreign key of Region", delegate(Form form)
+            {
+                Field<ComboBox>(form, "_tables").SelectedItem = "Notes";
+                form.DialogResult = DialogResult.OK;
+            });
+            CollectionAssert.Contains(TestSupport.IssueNames(column), "Intermediate: Possible foreign key of Region");
+            Assert.IsFalse(TestSupport.Get<ToolStripButton>(_form, "_showScript").Enabled);
         }
 
         [Test]
@@ -128,15 +152,32 @@ namespace UnitTests
         }
 
         [Test]
+        public void EnumerationOfValuesWithAbbreviations()
+        {
+            string script = Fix(Table("Region").Columns["Name"], "Field data appears to be an enumeration of Compass Directions.", Wizard(delegate(WizardForm wizard)
+            {
+                ((CreateName)wizard.Steps[0]).ChosenName = "Direction";
+                foreach (EditList.ListItem item in ((EditList)wizard.Steps[1]).Items)
+                    if (item.Original == "West") item.Current = "Occident";
+            }));
+            StringAssert.Contains("UPDATE [dbo].[Region] SET DirectionID = (SELECT DirectionID FROM [dbo].[Direction] WHERE [Code]='Occident') WHERE Name='West'", script);
+        }
+
+        [Test]
         public void EnumerationWithSeveralSuggestions()
         {
             string script = Fix(Table("Region").Columns["Zone"], "Field data appears to be an enumeration of one of US states,  or Compass Directions.", Wizard(delegate(WizardForm wizard)
             {
                 Assert.AreEqual(3, wizard.Steps.Count);
                 ((SelectFromList)wizard.Steps[0]).List.SelectedItem = "Compass Directions";
+                TestSupport.Call(wizard, "_next_Click", null, EventArgs.Empty);
+                TestSupport.Call(wizard, "_next_Click", null, EventArgs.Empty);
+                foreach (EditList.ListItem item in ((EditList)wizard.Steps[2]).Items)
+                    if (item.Original == "NorthEast") item.Current = "NE";
             }));
             StringAssert.Contains("CREATE TABLE [dbo].[Zone] ([ZoneID] int NOT NULL IDENTITY (1, 1),[Code] nvarchar(10) NOT NULL ) ON [PRIMARY]", script);
             StringAssert.Contains("INSERT INTO [dbo].[Zone] ([Code]) VALUES ('NorthWest')", script);
+            StringAssert.Contains("UPDATE [dbo].[Region] SET ZoneID = (SELECT ZoneID FROM [dbo].[Zone] WHERE [Code]='NE') WHERE Zone='NorthEast'", script);
         }
 
         [Test]
@@ -161,6 +202,7 @@ namespace UnitTests
             }));
             CollectionAssert.AreEqual(new[] { "Selected type: True or false (bit)", "Rename the column to IsVerified" }, steps);
             StringAssert.Contains("UPDATE [dbo].[Customer] SET [Verified_temp1]=(CASE [Verified] WHEN '1' THEN 1 WHEN 'Y' THEN 1 WHEN 'yes' THEN 1 WHEN 'true' THEN 1 WHEN 't' THEN 1 ELSE 0 END )", script);
+            StringAssert.Contains("EXEC sp_rename @objname='[dbo].[Customer].[Verified_temp1]', @newname='IsVerified', @objtype='COLUMN'", script);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace UnitTests
         {
             DBScan form = TestSupport.Scan("Rules");
             Dictionary<string, DBStoredProcedure> procedures = TestSupport.Controller(form).DatabaseInstance.StoredProcedures;
-            Assert.AreEqual(7, TestSupport.Controller(form).DatabaseInstance.Tables.Count);
+            Assert.AreEqual(9, TestSupport.Controller(form).DatabaseInstance.Tables.Count);
             CollectionAssert.AreEqual(new[] { "Minor: Could not parse line 5: Unexpected FROM" }, TestSupport.IssueNames(procedures["Broken"]));
             for (int pass = 0; pass < 2; pass++)
             {

@@ -32,7 +32,7 @@ namespace UnitTests
             TreeNode database = Node(server.Nodes, "Sample");
             List<string> children = new List<string>();
             foreach (TreeNode node in database.Nodes) children.Add(node.Text);
-            Assert.AreEqual(new[] { "AuditLog", "Customer", "GetCustomerOrders", "Orders", "Product", "SetOrderStatus" }, children.ToArray());
+            Assert.AreEqual(new[] { "AuditLog", "Customer", "GetCustomerOrders", "Orders", "Product", "SetOrderStatus", "Territory" }, children.ToArray());
 
             TreeNode orders = Node(database.Nodes, "Orders");
             Assert.AreEqual("PrimaryKey", Icon(form, Node(orders.Nodes, "OrderID")));
@@ -50,6 +50,9 @@ namespace UnitTests
             Assert.IsTrue(customer.PrimaryKey.IsClustered);
             Assert.AreEqual(2, customer.Columns["State"].SampleValues["CA"]);
             Assert.AreEqual("nchar(2)", customer.Columns["State"].DataType.ToString());
+            // A table of another schema is sampled under its own schema.
+            Assert.AreEqual("[sales].[Territory]", TestSupport.Table(form, "Territory").ToString());
+            Assert.AreEqual(2, TestSupport.Table(form, "Territory").Columns["Name"].SampleValues["West"]);
             Assert.AreSame(TestSupport.Table(form, "Product").Columns["Code"], TestSupport.Table(form, "Orders").Columns["ProductCode"].ForeignKey.Column);
             Assert.IsFalse(TestSupport.Table(form, "Product").PrimaryKey.IsClustered);
             Assert.IsNull(TestSupport.Table(form, "AuditLog").PrimaryKey);

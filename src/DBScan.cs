@@ -78,14 +78,16 @@ namespace DatabaseAssessmentTool
             // scanning.
             if (VersionLoaders.CheckForUpdates())
             {
-                DBLocate loc = new DBLocate();
-                if (loc.ShowDialog(this) == DialogResult.OK)
+                using (DBLocate loc = new DBLocate())
                 {
-                    StartScan(loc.ServerName, loc.DatabaseName,
-                              loc.IsIntegrated, loc.UserName, loc.Password);
+                    if (loc.ShowDialog(this) == DialogResult.OK)
+                    {
+                        StartScan(loc.ServerName, loc.DatabaseName,
+                                  loc.IsIntegrated, loc.UserName, loc.Password);
+                    }
+                    else
+                        Close();
                 }
-                else
-                    Close();
             }
             else
                 Close();
@@ -378,9 +380,11 @@ namespace DatabaseAssessmentTool
 
         private void _showScript_Click(object sender, EventArgs e)
         {
-            ShowScript script = new ShowScript();
-            script.Script = ((DBDatabaseInstance)_databaseNode.Tag).Writer.ToString();
-            script.ShowDialog(this);
+            using (ShowScript script = new ShowScript())
+            {
+                script.Script = ((DBDatabaseInstance)_databaseNode.Tag).Writer.ToString();
+                script.ShowDialog(this);
+            }
         }
 
         /// <summary>
@@ -506,11 +510,13 @@ namespace DatabaseAssessmentTool
 
         private void _select_Click(object sender, EventArgs e)
         {
-            DBLocate loc = new DBLocate();
-            if (loc.ShowDialog(this) == DialogResult.OK)
+            using (DBLocate loc = new DBLocate())
             {
-                StartScan(loc.ServerName, loc.DatabaseName,
-                            loc.IsIntegrated, loc.UserName, loc.Password);
+                if (loc.ShowDialog(this) == DialogResult.OK)
+                {
+                    StartScan(loc.ServerName, loc.DatabaseName,
+                                loc.IsIntegrated, loc.UserName, loc.Password);
+                }
             }
         }
         #endregion
@@ -722,7 +728,9 @@ namespace DatabaseAssessmentTool
             _issuesFilter.Visible = true;
             _menuToolbar.PerformLayout();
             _issuesFilter.PerformLayout();
-            _treeSplitContainer.Size = new Size(_treeSplitContainer.Size.Width, (_statusContainer.Top - 12) - _treeSplitContainer.Top);
+            // The tree reaches down to the bottom of the content panel that holds it, where the
+            // status strip starts.
+            _treeSplitContainer.Size = new Size(_treeSplitContainer.Size.Width, (toolStripContainer1.ContentPanel.Height - 12) - _treeSplitContainer.Top);
             _treeSplitContainer.Panel2Collapsed = false;
         }
 
@@ -978,8 +986,8 @@ namespace DatabaseAssessmentTool
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            About about = new About();
-            about.ShowDialog();
+            using (About about = new About())
+                about.ShowDialog();
         }
 
         private void registerToolStripMenuItem_Click(object sender, EventArgs e)

@@ -133,7 +133,7 @@ namespace DatabaseAssessmentTool {
                                         string.Format("{0}_[{1}].[{2}].[{3}]",
                                             "tableSampleData", owner, tableName, col),
                                         schemaInfo,
-                                        string.Format(_SqlGetDataSample, col.Replace("]", "]]"), tableName.Replace("]", "]]")),
+                                        string.Format(_SqlGetDataSample, col.Replace("]", "]]"), tableName.Replace("]", "]]"), owner.Replace("]", "]]")),
                                         cn,
                                         ref progress,
                                         increment
@@ -191,9 +191,9 @@ namespace DatabaseAssessmentTool {
                 LoadTests();
             int progress = 0;
             // Divides the range equally among the tests with integer division. For 3 tests each
-            // step is 33, and the final report sets 100. If LoadTests still yields no tests, this
-            // divides by zero.
-            int increment = (100 - progress) / _tests.Count;
+            // step is 33, and the final report sets 100. Max(1, ...) avoids dividing by zero when
+            // LoadTests still yields no tests.
+            int increment = (100 - progress) / Math.Max(1, _tests.Count);
 
             foreach (TestBase curTest in _tests) {
                 // Reads the worker, so RunTests depends on a worker having been created earlier.

@@ -63,11 +63,11 @@ FROM sys.procedures p
 ORDER BY p.name";
 
         /// <summary>
-        /// Each value of column {0} of table {1} with how often it occurs; both come escaped for
-        /// brackets.
+        /// Each value of column {0} of table {1} of schema {2} with how often it occurs; all come
+        /// escaped for brackets.
         /// </summary>
         public const string SqlGetDataSample =
-@"SELECT [{0}] AS [Value], COUNT(*) AS [Count] FROM [{1}] GROUP BY [{0}]";
+@"SELECT [{0}] AS [Value], COUNT(*) AS [Count] FROM [{2}].[{1}] GROUP BY [{0}]";
 
         /// <summary>
         /// Makes one of every class marked [DBTest], bound to the database and reporting its

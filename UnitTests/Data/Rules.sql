@@ -8,6 +8,8 @@ CREATE TABLE Account (AccountID INTEGER PRIMARY KEY AUTOINCREMENT, Owner int REF
 CREATE TABLE Invoice (InvoiceID INTEGER PRIMARY KEY AUTOINCREMENT, CustomerID int REFERENCES Customer (CustomerID),
     AccountID int REFERENCES Account (AccountID));
 CREATE TABLE Orders (OrderID INTEGER PRIMARY KEY AUTOINCREMENT, AccountID nvarchar(10), Status nvarchar(10));
+CREATE TABLE Transfer (ID INTEGER PRIMARY KEY AUTOINCREMENT, FromAccount int REFERENCES Account (AccountID), ToAccount int REFERENCES Account (AccountID));
+CREATE TABLE Batch (ID INTEGER PRIMARY KEY AUTOINCREMENT);
 INSERT INTO Notes VALUES ('First', '2024-01-01');
 INSERT INTO Region VALUES (1, 'West', 'CA', 'NE'), (2, 'East', 'NY', 'NE'), (3, 'South', 'TX', 'NE');
 INSERT INTO Category VALUES ('A', 'Tools');

@@ -167,7 +167,7 @@ namespace DatabaseAssessmentTool.DBDom
         /// <returns><b>True</b> if they are equal, <b>false</b> otherwise.</returns>
         public override bool Equals(object obj)
         {
-            return this == (DBColumn)obj;
+            return this == (obj as DBColumn);
         }
         
         /// <summary>

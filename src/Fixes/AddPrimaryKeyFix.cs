@@ -14,12 +14,14 @@ namespace DatabaseAssessmentTool.Fixes
         {
             // The dialog decides whether a new key column is created or an existing column becomes
             // the key; cancelling skips the fix.
-            AddPrimaryKeyConfirmation confirmation = new AddPrimaryKeyConfirmation((TableDefinitionIssue)this.IssueSource);
-            if (confirmation.ShowDialog() == DialogResult.OK)
+            using (AddPrimaryKeyConfirmation confirmation = new AddPrimaryKeyConfirmation((TableDefinitionIssue)this.IssueSource))
             {
-                this._createNew = confirmation.CreateNew;
-                this._columnName = confirmation.ExistingColumnName;
-                return true;
+                if (confirmation.ShowDialog() == DialogResult.OK)
+                {
+                    this._createNew = confirmation.CreateNew;
+                    this._columnName = confirmation.ExistingColumnName;
+                    return true;
+                }
             }
             return false;
         }

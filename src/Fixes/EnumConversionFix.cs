@@ -18,6 +18,7 @@ namespace DatabaseAssessmentTool.Fixes
         private string _tableName;
         private DBColumnType _dataType;
         private EditList _editList;
+        private EnumTypesTest.EnumerationSuggestion _suggestion;
 
         protected override bool Decide()
         {
@@ -39,6 +40,7 @@ namespace DatabaseAssessmentTool.Fixes
                 }
                 frm.Steps.Add(slect);
             }
+            using (frm)
             {
                 CreateName namePage = new CreateName();
                 namePage.Text = "Choose the new enumeration table name";
@@ -114,7 +116,8 @@ namespace DatabaseAssessmentTool.Fixes
         private void MakeSuggestedList(EnumTypesTest.EnumerationSuggestion suggestion)
         {
             // Each entry is split on '|' and any text from the first '(' onward is dropped, so
-            // "Red(1)" becomes "Red". Entries that are blank after trimming are skipped.
+            // "Red(1)" becomes "Red". Entries that are blank after that are skipped.
+            _suggestion = suggestion;
             string[] parts = suggestion.LookupValues.Split('|');
             foreach (string p in parts)
             {
@@ -124,7 +127,7 @@ namespace DatabaseAssessmentTool.Fixes
                 {
                     v = v.Substring(0, pos);
                 }
-                if (!string.IsNullOrEmpty(p.Trim()))
+                if (!string.IsNullOrEmpty(v))
                 {
                     _editList.AddItem(v);
                 }
@@ -198,15 +201,17 @@ namespace DatabaseAssessmentTool.Fixes
                         info.Reference.Table.Owner, _tableName, identName, dataName, info.Reference);
                 }
             }
-            else if (info.Suggestions.Count == 1)
+            else if (_suggestion != null)
             {
-                // Values are trimmed but the '(' suffix is kept here. An item whose Original
-                // includes that suffix therefore never matches an item from MakeSuggestedList,
-                // which stored the stripped form.
-                string[] parts = info.Suggestions[0].LookupValues.Split('|');
+                // The values of the suggestion chosen lose their '(' suffix as MakeSuggestedList
+                // drops it, so each meets the item it made.
+                string[] parts = _suggestion.LookupValues.Split('|');
                 foreach (string p in parts)
                 {
-                    CheckOldEnumerationItem(writer, p.Trim(), 
+                    string v = p.Trim();
+                    if (v.IndexOf('(') > -1)
+                        v = v.Substring(0, v.IndexOf('('));
+                    CheckOldEnumerationItem(writer, v,
                         info.Reference.Table, identName, 
                         info.Reference.Table.Owner, _tableName, identName, dataName, info.Reference);
                 }

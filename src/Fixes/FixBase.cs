@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace DatabaseAssessmentTool.Fixes
 {
@@ -49,15 +50,18 @@ namespace DatabaseAssessmentTool.Fixes
         {
             Library.Net.Data.Database db = GetDataAccess();
             _writer = new SqlScript.SqlScriptWriter(_database);
-            RenderScript();
-            string[] commands = _writer.ToString().Split(Environment.NewLine[0]);
+            // A fix scripted before is scripted again into this writer, so that its SQL runs.
+            _scripted = false;
+            bool done = RenderScript();
+            // The script runs batch by batch, split on its GO separator lines.
+            string[] commands = Regex.Split(_writer.ToString(), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
             foreach (string stmt in commands)
             {
-                if (stmt.Trim().StartsWith("--") == false)
+                if (done && stmt.Trim().Length > 0)
                     db.ExecuteSql(stmt);
             }
             _writer = _database.Writer;
-            return true;
+            return done;
         }
 
 

@@ -32,21 +32,24 @@ namespace DatabaseAssessmentTool.Fixes
 
         protected override bool Decide()
         {
-            ForeignKeyFixConfirmation fK = new ForeignKeyFixConfirmation();
-            fK.BaseColumn = _baseColumn;
-            fK.RefTable = _refTable;
-            fK.SourceIssue = IssueSource;
-            fK.PrepareToShow();
-            if (fK.ShowDialog() == DialogResult.OK)
+            using (ForeignKeyFixConfirmation fK = new ForeignKeyFixConfirmation())
             {
-                // The target is set only on OK, and AddScript depends on it. The indexers throw if
-                // the chosen names are not in Database.Tables.
-                _refColumn = Database.Tables[fK.SelectedTableName].Columns[fK.SelectedColumnName];
-                return true;
-            }
-            else
-            {
-                return false;
+                fK.BaseColumn = _baseColumn;
+                fK.RefTable = _refTable;
+                fK.SourceIssue = IssueSource;
+                fK.PrepareToShow();
+                // OK with no column chosen, as when the chosen table has no column named like the
+                // key, makes no foreign key.
+                if (fK.ShowDialog() == DialogResult.OK && fK.SelectedColumnName.Length > 0)
+                {
+                    // The target is set only on OK, and AddScript depends on it.
+                    _refColumn = Database.Tables[fK.SelectedTableName].Columns[fK.SelectedColumnName];
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
             }
         }
 

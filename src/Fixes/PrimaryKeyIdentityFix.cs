@@ -35,7 +35,9 @@ namespace DatabaseAssessmentTool.Fixes
             writer.Actions.AppendFormat("-- Primary Key Identity Fix ({0})", issue.Table);
             writer.Actions.Append(Environment.NewLine);
 
-            writer.Actions.AppendFormat("ALTER TABLE {0} ADD COLUMN [{1}] {2} NULL IDENTITY({3},{4})",
+            // An identity column is never NULL, so existing rows are numbered from the seed as it is
+            // added.
+            writer.Actions.AppendFormat("ALTER TABLE {0} ADD [{1}] {2} NOT NULL IDENTITY({3},{4})",
                 issue.Table,
                 tempColumnName,
                 issue.Table.PrimaryKey.Column.DataType.DatabaseTypeName,
@@ -43,6 +45,7 @@ namespace DatabaseAssessmentTool.Fixes
                 _increment);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("GO");
+            writer.Actions.Append(Environment.NewLine);
 
             writer.Actions.Append("\t-- Update assumes that all records have unique key values");
             writer.Actions.Append(Environment.NewLine);
@@ -53,11 +56,10 @@ namespace DatabaseAssessmentTool.Fixes
                 tempColumnName,
                 issue.Table.PrimaryKey.Column.Name);
             writer.Actions.Append(Environment.NewLine);
-            // The column is added as NULL so it can be filled by the update first; it is made NOT
-            // NULL only afterwards.
-            writer.Actions.AppendFormat("\tALTER TABLE {0} ALTER COLUMN [{1}] NOT NULL",
+            writer.Actions.AppendFormat("\tALTER TABLE {0} ALTER COLUMN [{1}] {2} NOT NULL",
                 issue.Table,
-                tempColumnName);
+                tempColumnName,
+                issue.Table.PrimaryKey.Column.DataType.DatabaseTypeName);
             writer.Actions.Append(Environment.NewLine);
             // The old constraint must be dropped before the columns are renamed and the same
             // constraint name is reused on the new column.
@@ -67,11 +69,13 @@ namespace DatabaseAssessmentTool.Fixes
             writer.Actions.Append(Environment.NewLine);
             // The old key column is kept under the configured suffix rather than dropped, so its
             // data stays available.
-            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'",
+            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}.[{1}]', @newname='{2}', @objtype='COLUMN'",
+                issue.Table,
                 issue.Table.PrimaryKey.Column.Name,
                 issue.Table.PrimaryKey.Column.Name + AppConfig.FixedColumnSuffix);
             writer.Actions.Append(Environment.NewLine);
-            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'",
+            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}.[{1}]', @newname='{2}', @objtype='COLUMN'",
+                issue.Table,
                 tempColumnName,
                 issue.Table.PrimaryKey.Column.Name);
             writer.Actions.Append(Environment.NewLine);
@@ -83,6 +87,7 @@ namespace DatabaseAssessmentTool.Fixes
                 issue.Table.PrimaryKey.Column.Name);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("GO");
+            writer.Actions.Append(Environment.NewLine);
             
             // The cleanup section gets only a header and separator for this fix.
             writer.CleanUp.AppendFormat("-- Primary Key Identity Fix ({0})", issue.Table);
@@ -90,6 +95,7 @@ namespace DatabaseAssessmentTool.Fixes
             writer.CleanUp.AppendFormat("\t");
             writer.CleanUp.Append(Environment.NewLine);
             writer.CleanUp.Append("GO");
+            writer.CleanUp.Append(Environment.NewLine);
         }
     }
 }

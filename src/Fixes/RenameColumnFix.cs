@@ -37,14 +37,16 @@ namespace DatabaseAssessmentTool.Fixes
         {
 			RenameConfirmation prompt;
 
-            prompt = new RenameConfirmation();
-			prompt.CurrentName = _oldName.Name;
-			prompt.NewName = _newName;
-
-			if (prompt.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            using (prompt = new RenameConfirmation())
 			{
-				_newName = prompt.NewName;
-				return true;
+				prompt.CurrentName = _oldName.Name;
+				prompt.NewName = _newName;
+
+				if (prompt.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				{
+					_newName = prompt.NewName;
+					return true;
+				}
 			}
 
 			return false;

@@ -93,53 +93,55 @@ namespace DatabaseAssessmentTool.Fixes
             StrongTypeIssue stIssue = (StrongTypeIssue)IssueSource;
             // is there more than one? hmm...possibly due to cross-table relationships
             // we can show a multi-step wizard at this point
-            WizardForm dlg = new WizardForm();
+            using (WizardForm dlg = new WizardForm())
+            {
 
-            SelectFromList typeSelectStep = null;
-            if (stIssue.Suggestions.Count > 1)
-            {
-                typeSelectStep = new SelectFromList();
-                typeSelectStep.Text = "Select a type";
-                typeSelectStep.SummaryFormat = "Selected type: {0}";
-                typeSelectStep.StepFinished += new EventHandler(typeSelect_StepFinished);
-                typeSelectStep.List.DisplayMember = "FriendlyName";
-                foreach (StrongTypingTest.StrongTypeSuggestion sugg in stIssue.Suggestions)
-                    typeSelectStep.List.Items.Add(sugg.DBType);
-                dlg.Steps.Add(typeSelectStep);
-            }
-            else if (stIssue.Suggestions.Count == 1)
-            {
-                _selectedType = stIssue.Suggestions[0].DBType;
-                CheckForAppropriateTypeName(dlg, stIssue.Suggestions[0].DBType);
-            }
-            else
-            {
-                // assertion: there should always be at least one suggested type if
-                // there is an issue
-                throw new InvalidOperationException("A strong type issue must have at least one suggested type.");
-            }
-
-            // If no step was added, the fix goes ahead without showing the wizard and keeps the
-            // single suggested type.
-            if (dlg.Steps.Count > 0)
-            {
-                if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                SelectFromList typeSelectStep = null;
+                if (stIssue.Suggestions.Count > 1)
                 {
-                    // The chosen type is read only after OK. Cancelling returns false without
-                    // touching _selectedType.
-                    if (typeSelectStep != null)
-                        _selectedType = typeSelectStep.List.SelectedItem as DBColumnType;
+                    typeSelectStep = new SelectFromList();
+                    typeSelectStep.Text = "Select a type";
+                    typeSelectStep.SummaryFormat = "Selected type: {0}";
+                    typeSelectStep.StepFinished += new EventHandler(typeSelect_StepFinished);
+                    typeSelectStep.List.DisplayMember = "FriendlyName";
+                    foreach (StrongTypingTest.StrongTypeSuggestion sugg in stIssue.Suggestions)
+                        typeSelectStep.List.Items.Add(sugg.DBType);
+                    dlg.Steps.Add(typeSelectStep);
+                }
+                else if (stIssue.Suggestions.Count == 1)
+                {
+                    _selectedType = stIssue.Suggestions[0].DBType;
+                    CheckForAppropriateTypeName(dlg, stIssue.Suggestions[0].DBType);
+                }
+                else
+                {
+                    // assertion: there should always be at least one suggested type if
+                    // there is an issue
+                    throw new InvalidOperationException("A strong type issue must have at least one suggested type.");
+                }
 
+                // If no step was added, the fix goes ahead without showing the wizard and keeps the
+                // single suggested type.
+                if (dlg.Steps.Count > 0)
+                {
+                    if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        // The chosen type is read only after OK. Cancelling returns false without
+                        // touching _selectedType.
+                        if (typeSelectStep != null)
+                            _selectedType = typeSelectStep.List.SelectedItem as DBColumnType;
+
+                        return true;
+                    }
+                }
+                else
+                {
                     return true;
                 }
-            }
-            else
-            {
-                return true;
-            }
 
 
-            return false;
+                return false;
+            }
         }
 
         /// <summary>
@@ -213,9 +215,11 @@ namespace DatabaseAssessmentTool.Fixes
             writer.CleanUp.Append(Environment.NewLine);
 
             // The temporary column has no model object, so its qualified name is built by hand
-            // from owner, table and temp name.
+            // from owner, table and temp name. It takes the name chosen in the wizard's naming
+            // step, if it had one.
             writer.Actions.AppendFormat("EXEC sp_rename @objname='[{0}].[{1}].[{2}]', @newname='{3}', @objtype='COLUMN'",
-                EscapeLiteral(issue.Reference.Table.Owner), EscapeLiteral(issue.Reference.Table.Name), EscapeLiteral(tempname), EscapeLiteral(issue.Reference.Name));
+                EscapeLiteral(issue.Reference.Table.Owner), EscapeLiteral(issue.Reference.Table.Name), EscapeLiteral(tempname),
+                EscapeLiteral(_nameColumnStep != null ? _nameColumnStep.ChosenName : issue.Reference.Name));
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("GO");
             writer.Actions.Append(Environment.NewLine);

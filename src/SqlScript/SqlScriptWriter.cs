@@ -49,7 +49,7 @@ namespace DatabaseAssessmentTool.SqlScript
             sb.Append("-- Example Vendor makes no warranty, expressed or implied, against data loss.");
             sb.Append(Environment.NewLine);
 
-            sb.AppendFormat("USE {0}", _databaseInstance.Name);
+            sb.AppendFormat("USE [{0}]", _databaseInstance.Name.Replace("]", "]]"));
             sb.Append(Environment.NewLine);
             sb.Append("GO");
             sb.Append(Environment.NewLine);

@@ -162,13 +162,6 @@ namespace DatabaseAssessmentTool.Tests
 									}
 								}
 							}
-
-							// With no suggestion left, further samples cannot change the result,
-							// so the scan stops.
-							if (foundEnumerations.Count == 0)
-							{
-								break;
-							}
 						}
 
 						// Every sample was blank or whitespace.

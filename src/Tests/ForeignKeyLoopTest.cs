@@ -45,11 +45,12 @@ namespace DatabaseAssessmentTool.Tests
                     {
                         if (col.ForeignKey != null)
                         {
+                            // A target already recorded has been walked already.
                             if (!refs.ContainsKey(col.ForeignKey.Column.ToString()))
                             {
                                 refs.Add(col.ForeignKey.Column.ToString(), col);
+                                FollowReference(refs, table, col);
                             }
-                            FollowReference(refs, table, col);
                         }
                     }
                 }
@@ -84,7 +85,7 @@ namespace DatabaseAssessmentTool.Tests
                         // foreign key.
                         ForeignKeyLoopIssue issue = new ForeignKeyLoopIssue(
                             table,
-                            col.ForeignKey.Column.Table,
+                            col.Table,
                             "Potential foreign key loop with " + col.ForeignKey.Column.ToString(),
                             IssueBase.IssueSeverity.Intermediate,
                             sb.ToString());

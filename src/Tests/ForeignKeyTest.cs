@@ -25,10 +25,12 @@ namespace DatabaseAssessmentTool.Tests
                 {
                     if (col.ForeignKey == null)
                     {
-                        // look for tables with their PK name in this column's name
+                        // look for tables with their PK name in this column's name; a table's own
+                        // primary key is no foreign key of another table keyed by the same name
                         foreach (var refer in inst.Tables.Values)
                         {
                             if(refer.PrimaryKey != null
+                                && (tbl.PrimaryKey == null || tbl.PrimaryKey.Column != col)
                                 && refer.PrimaryKey.Column.Name == col.Name
                                 && refer.Owner == col.Table.Owner
                                 && refer.Name != col.Table.Name)

@@ -168,9 +168,10 @@ namespace DatabaseAssessmentTool.Tests
 
 				case "ScopeExpression":
 					// Only a subquery selecting exactly one column has a single type to compare;
-					// that column is checked recursively. The cast requires the scope to wrap a
-					// SubqueryExpression.
-					if (((StoredProcedure.SubqueryExpression)(((StoredProcedure.ScopeExpression)expression).SubExpression)).QueryStatement.Columns.Count == 1)
+					// that column is checked recursively. Any other parenthesised expression is
+					// not checked.
+					if (((StoredProcedure.ScopeExpression)expression).SubExpression is StoredProcedure.SubqueryExpression
+						&& ((StoredProcedure.SubqueryExpression)(((StoredProcedure.ScopeExpression)expression).SubExpression)).QueryStatement.Columns.Count == 1)
 					{
 						StoredProcedure.Expression subExpr = ((StoredProcedure.SubqueryExpression)(((StoredProcedure.ScopeExpression)expression).SubExpression)).QueryStatement.Columns[0];
 						CheckParameterType(subExpr, param, sproc);

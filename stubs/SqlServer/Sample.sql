@@ -12,6 +12,8 @@ CREATE TABLE Product (
     Description nvarchar(100),
     Price nvarchar(20)
 );
+-- A table of the schema sales, held by the stand-in as [sales.Territory].
+CREATE TABLE [sales.Territory] (TerritoryID INTEGER PRIMARY KEY AUTOINCREMENT, Name nvarchar(20));
 CREATE TABLE Orders (
     OrderID INTEGER PRIMARY KEY,
     CustomerID int REFERENCES Customer (CustomerID),
@@ -27,6 +29,7 @@ INSERT INTO Customer (Name, State, Active, Created) VALUES
     ('Ada', 'CA', 1, '2024-01-05'), ('Brian', 'NY', 0, '2024-02-11'), ('Chen', 'TX', 1, '2024-03-20'),
     ('Dana', 'CA', 1, '2024-04-02'), ('Eve', 'WA', 0, '2024-05-17');
 INSERT INTO Product VALUES ('P-100', 'Widget', '4.50'), ('P-200', 'Gadget', '12.00'), ('P-300', 'Gizmo', '7.25');
+INSERT INTO [sales.Territory] (Name) VALUES ('West'), ('East'), ('West');
 INSERT INTO Orders VALUES (1, 1, 'P-100', 3, 'Open'), (2, 2, 'P-200', 1, 'Shipped'), (3, 1, 'P-300', 2, 'Open'),
     (4, 3, 'P-100', 5, 'Shipped'), (5, 4, 'P-200', 1, 'Open');
 INSERT INTO AuditLog VALUES ('Created', '2024-01-05'), ('Updated', '2024-02-11');

@@ -2,6 +2,7 @@
 // database. It runs T-SQL batches through SQLite, keeps CREATE PROCEDURE batches with their text,
 // and provides the SQL Server catalog views the scan reads (sys.tables, sys.columns, ...) as
 // tables of an attached "sys" database, computed from SQLite's own schema after every batch.
+// A table of a schema other than dbo is the SQLite table [schema.table].
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -50,6 +51,7 @@ namespace SqlServerStandIn
         private SqliteConnection _connection;
         private Dictionary<string, string> _procedures = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, long> _objectIds = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        private List<string> _schemas = new List<string>();
 
         public StandInDatabase(string scriptFile)
         {
@@ -105,10 +107,10 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Where T-SQL and SQLite differ in what the scan's queries use: a + beside a string
-        /// literal is T-SQL's string concatenation, which SQLite writes ||, and SQLite has no
-        /// N'...' literals.
+        /// literal is T-SQL's string concatenation, which SQLite writes ||, SQLite has no
+        /// N'...' literals, and [schema].[table] names the table [schema.table], or [table] in dbo.
         /// </summary>
-        internal static string Translate(string batch)
+        private string Translate(string batch)
         {
             MatchCollection tokens = Regex.Matches(batch, @"[Nn]?'(?:[^']|'')*'|\[[^\]]*\]|--[^\n]*|/\*.*?\*/|\s+|.", RegexOptions.Singleline);
             StringBuilder result = new StringBuilder();
@@ -119,6 +121,13 @@ namespace SqlServerStandIn
                     token = "||";
                 else if (token.Length > 1 && (token[0] == 'N' || token[0] == 'n') && token[1] == '\'')
                     token = token.Substring(1);
+                else if (token.StartsWith("[") && i + 2 < tokens.Count && tokens[i + 1].Value == "." && tokens[i + 2].Value.StartsWith("[")
+                    && SchemaId(token.Substring(1, token.Length - 2)) > 0)
+                {
+                    string table = tokens[i + 2].Value;
+                    token = SchemaId(token.Substring(1, token.Length - 2)) == 1 ? table : token.Substring(0, token.Length - 1) + "." + table.Substring(1);
+                    i += 2;
+                }
                 result.Append(token);
             }
             return result.ToString();
@@ -162,6 +171,11 @@ namespace SqlServerStandIn
                 }
             }
             return rows;
+        }
+
+        private int SchemaId(string schema)
+        {
+            return _schemas.FindIndex(s => string.Equals(s, schema, StringComparison.OrdinalIgnoreCase)) + 1;
         }
 
         private long ObjectId(string key)
@@ -212,7 +226,8 @@ namespace SqlServerStandIn
         {
             foreach (string table in _catalog)
                 Run("DELETE FROM sys." + table.Substring(0, table.IndexOf(' ')));
-            Run("INSERT INTO sys.schemas VALUES (1, 'dbo')");
+            _schemas.Clear();
+            _schemas.Add("dbo");
             foreach (object[] type in _types)
                 Run("INSERT INTO sys.types VALUES (@p0, @p0, @p1, @p2, @p3, @p4)", type[1], type[0], type[2], type[3], type[4]);
 
@@ -221,7 +236,10 @@ namespace SqlServerStandIn
                 string name = (string)table[0];
                 string sql = (string)table[1];
                 long id = ObjectId(name);
-                Run("INSERT INTO sys.tables VALUES (@p0, @p1, 1)", id, name);
+                int dot = name.IndexOf('.');
+                if (dot > 0 && SchemaId(name.Substring(0, dot)) == 0)
+                    _schemas.Add(name.Substring(0, dot));
+                Run("INSERT INTO sys.tables VALUES (@p0, @p1, @p2)", id, name.Substring(dot + 1), dot > 0 ? SchemaId(name.Substring(0, dot)) : 1);
 
                 List<object[]> columns = Query("SELECT cid, name, type, \"notnull\", pk FROM pragma_table_info(@p0)", name);
                 List<object[]> keys = columns.FindAll(c => Convert.ToInt32(c[4]) > 0);
@@ -274,6 +292,8 @@ namespace SqlServerStandIn
                 }
             }
 
+            for (int schema = 0; schema < _schemas.Count; schema++)
+                Run("INSERT INTO sys.schemas VALUES (@p0, @p1)", schema + 1, _schemas[schema]);
             foreach (KeyValuePair<string, string> procedure in _procedures)
             {
                 long id = ObjectId("procedure " + procedure.Key);

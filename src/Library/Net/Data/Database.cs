@@ -22,15 +22,18 @@ namespace Library.Net.Data
 
         public static Database GetInstance(string connection)
         {
-            if (_connections.ContainsKey(connection))
+            lock (_connections)
             {
-                return _connections[connection];
+                if (_connections.ContainsKey(connection))
+                {
+                    return _connections[connection];
+                }
+                // Every instance created here is a SQLDatabase, whatever the connection string says.
+                Database db = new SQLDatabase();
+                db._connectionString = connection;
+                _connections.Add(connection, db);
+                return db;
             }
-            // Every instance created here is a SQLDatabase, whatever the connection string says.
-            Database db = new SQLDatabase();
-            db._connectionString = connection;
-            _connections.Add(connection, db);
-            return db;
         }
 
         private string _connectionString;

@@ -181,30 +181,53 @@ namespace Library.Net.Data
         /// </summary>
         public override void StartTransaction(string name)
         {
+            if (_transaction != null)
+                throw new InvalidOperationException("A transaction is already open.");
             _connection = new SqlConnection(GetConnectionString());
-            _connection.Open();
-            _transaction = _connection.BeginTransaction(name);
+            try
+            {
+                _connection.Open();
+                _transaction = _connection.BeginTransaction(name);
+            }
+            catch
+            {
+                _connection.Dispose();
+                _connection = null;
+                throw;
+            }
         }
 
         public override void CommitTransaction(string name)
         {
             // This requires a prior StartTransaction. Clearing both fields sends later ExecuteSql
-            // calls back to per-call connections.
-            _transaction.Commit();
-            _transaction.Dispose();
-            _connection.Dispose();
-            _connection = null;
-            _transaction = null;
+            // calls back to per-call connections, even when the commit fails.
+            try
+            {
+                _transaction.Commit();
+            }
+            finally
+            {
+                _transaction.Dispose();
+                _connection.Dispose();
+                _connection = null;
+                _transaction = null;
+            }
         }
 
         public override void RollbackTransaction(string name)
         {
             // Same requirement and cleanup as CommitTransaction.
-            _transaction.Rollback();
-            _transaction.Dispose();
-            _connection.Dispose();
-            _connection = null;
-            _transaction = null;
+            try
+            {
+                _transaction.Rollback();
+            }
+            finally
+            {
+                _transaction.Dispose();
+                _connection.Dispose();
+                _connection = null;
+                _transaction = null;
+            }
         }
     }
 }
