@@ -122,10 +122,10 @@ namespace SqlServerStandIn
                 else if (token.Length > 1 && (token[0] == 'N' || token[0] == 'n') && token[1] == '\'')
                     token = token.Substring(1);
                 else if (token.StartsWith("[") && i + 2 < tokens.Count && tokens[i + 1].Value == "." && tokens[i + 2].Value.StartsWith("[")
-                    && SchemaId(token.Substring(1, token.Length - 2)) > 0)
+                    && SchemaId(token.Trim('[', ']')) > 0)
                 {
                     string table = tokens[i + 2].Value;
-                    token = SchemaId(token.Substring(1, token.Length - 2)) == 1 ? table : token.Substring(0, token.Length - 1) + "." + table.Substring(1);
+                    token = SchemaId(token.Trim('[', ']')) == 1 ? table : token.TrimEnd(']') + "." + table.Substring(1);
                     i += 2;
                 }
                 result.Append(token);
@@ -237,9 +237,10 @@ namespace SqlServerStandIn
                 string sql = (string)table[1];
                 long id = ObjectId(name);
                 int dot = name.IndexOf('.');
-                if (dot > 0 && SchemaId(name.Substring(0, dot)) == 0)
-                    _schemas.Add(name.Substring(0, dot));
-                Run("INSERT INTO sys.tables VALUES (@p0, @p1, @p2)", id, name.Substring(dot + 1), dot > 0 ? SchemaId(name.Substring(0, dot)) : 1);
+                string schema = dot > 0 ? name.Substring(0, dot) : "dbo";
+                if (SchemaId(schema) == 0)
+                    _schemas.Add(schema);
+                Run("INSERT INTO sys.tables VALUES (@p0, @p1, @p2)", id, name.Substring(dot + 1), SchemaId(schema));
 
                 List<object[]> columns = Query("SELECT cid, name, type, \"notnull\", pk FROM pragma_table_info(@p0)", name);
                 List<object[]> keys = columns.FindAll(c => Convert.ToInt32(c[4]) > 0);
@@ -292,8 +293,8 @@ namespace SqlServerStandIn
                 }
             }
 
-            for (int schema = 0; schema < _schemas.Count; schema++)
-                Run("INSERT INTO sys.schemas VALUES (@p0, @p1)", schema + 1, _schemas[schema]);
+            for (int index = 0; index < _schemas.Count; index++)
+                Run("INSERT INTO sys.schemas VALUES (@p0, @p1)", index + 1, _schemas[index]);
             foreach (KeyValuePair<string, string> procedure in _procedures)
             {
                 long id = ObjectId("procedure " + procedure.Key);
