@@ -115,18 +115,13 @@ namespace DatabaseAssessmentTool.Fixes
 
         private void MakeSuggestedList(EnumTypesTest.EnumerationSuggestion suggestion)
         {
-            // Each entry is split on '|' and any text from the first '(' onward is dropped, so
-            // "Red(1)" becomes "Red". Entries that are blank after that are skipped.
+            // Each entry is split on '|' and read by LookupValue. Entries that are blank after that
+            // are skipped.
             _suggestion = suggestion;
             string[] parts = suggestion.LookupValues.Split('|');
             foreach (string p in parts)
             {
-                int pos = p.Trim().IndexOf('(');
-                string v = p.Trim();
-                if (pos > -1)
-                {
-                    v = v.Substring(0, pos);
-                }
+                string v = LookupValue(p);
                 if (!string.IsNullOrEmpty(v))
                 {
                     _editList.AddItem(v);
@@ -134,6 +129,17 @@ namespace DatabaseAssessmentTool.Fixes
             }
         }
 
+
+        /// <summary>
+        /// An entry trimmed, with any text from the first '(' onward dropped, so "Red(1)" becomes
+        /// "Red".
+        /// </summary>
+        private static string LookupValue(string entry)
+        {
+            string v = entry.Trim();
+            int pos = v.IndexOf('(');
+            return pos > -1 ? v.Substring(0, pos) : v;
+        }
 
         protected override void AddScript(SqlScript.SqlScriptWriter writer)
         {
@@ -203,15 +209,12 @@ namespace DatabaseAssessmentTool.Fixes
             }
             else if (_suggestion != null)
             {
-                // The values of the suggestion chosen lose their '(' suffix as MakeSuggestedList
-                // drops it, so each meets the item it made.
+                // The values of the suggestion chosen are read as MakeSuggestedList reads them, so
+                // each meets the item it made.
                 string[] parts = _suggestion.LookupValues.Split('|');
                 foreach (string p in parts)
                 {
-                    string v = p.Trim();
-                    if (v.IndexOf('(') > -1)
-                        v = v.Substring(0, v.IndexOf('('));
-                    CheckOldEnumerationItem(writer, v,
+                    CheckOldEnumerationItem(writer, LookupValue(p),
                         info.Reference.Table, identName, 
                         info.Reference.Table.Owner, _tableName, identName, dataName, info.Reference);
                 }
