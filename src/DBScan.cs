@@ -126,7 +126,6 @@ namespace DatabaseAssessmentTool
         {
             for (int index = e.RowIndex; index < e.RowIndex + e.RowCount; index++)
             {
-                IssueBase item = (IssueBase)((DataTable)_issuesGrid.DataSource).Rows[e.RowIndex]["Issue"];
                 DataGridViewRow row = _issuesGrid.Rows[index];
                 row.Cells[_fixColumn.Index] = new DataGridViewTextBoxCell();
             }
@@ -549,7 +548,7 @@ namespace DatabaseAssessmentTool
         /// </summary>
         public DBTable FindOrCreateNode(DBTable table)
         {
-            DBTable node = null;
+            DBTable found = null;
 
             // see if we have it.
             foreach (TreeNode item in _databaseNode.Nodes)
@@ -557,11 +556,11 @@ namespace DatabaseAssessmentTool
                 DBTable tag = item.Tag as DBTable;
                 if (tag != null && tag == table)
                 {
-                    node = tag;
+                    found = tag;
                     break;
                 }
             }
-            if (node == null)
+            if (found == null)
             {
                 TreeNode tableNode = new TreeNode(table.Name);
                 tableNode.SelectedImageIndex = tableNode.ImageIndex = _treeImages.Images.IndexOfKey("Table");
@@ -574,40 +573,35 @@ namespace DatabaseAssessmentTool
                     // inserted at index 1, and "Zeta" falls through to Add at the end.
                     if (_databaseNode.Nodes[index].Text.CompareTo(tableNode.Text) > 0)
                     {
-                        int i = index;
-                        if (i < 0)
-                            i = 0;
-                        _databaseNode.Nodes.Insert(i, tableNode);
+                        _databaseNode.Nodes.Insert(index, tableNode);
                         isAdded = true;
                         break;
                     }
                 }
                 if (!isAdded)
                     _databaseNode.Nodes.Add(tableNode);
-                node = table;
-                tableNode.Tag = node;
-                node.Tag = tableNode;
+                found = table;
+                tableNode.Tag = found;
+                found.Tag = tableNode;
             }
-            return node;
+            return found;
         }
 
         public DBStoredProcedure FindOrCreateNode(DBStoredProcedure sproc)
         {
-            DBStoredProcedure node = null;
+            DBStoredProcedure found = null;
 
             // see if we have it.
             foreach (TreeNode item in _databaseNode.Nodes)
             {
                 DBStoredProcedure tag = item.Tag as DBStoredProcedure;
-                // Casting to object forces a reference comparison, whatever operators
-                // DBStoredProcedure defines.
-                if (tag != null && (object)tag == (object)sproc)
+                if (tag != null && tag == sproc)
                 {
-                    node = tag;
+                    found = tag;
                     break;
                 }
             }
-            if (node == null)
+            if (found == null)
             {
                 TreeNode sprocNode = new TreeNode(sproc.Name);
                 sprocNode.SelectedImageIndex = sprocNode.ImageIndex = _treeImages.Images.IndexOfKey("Script");
@@ -617,41 +611,38 @@ namespace DatabaseAssessmentTool
                 {
                     if (_databaseNode.Nodes[index].Text.CompareTo(sprocNode.Text) > 0)
                     {
-                        int i = index;
-                        if (i < 0)
-                            i = 0;
-                        _databaseNode.Nodes.Insert(i, sprocNode);
+                        _databaseNode.Nodes.Insert(index, sprocNode);
                         isAdded = true;
                         break;
                     }
                 }
                 if (!isAdded)
                     _databaseNode.Nodes.Add(sprocNode);
-                node = sproc;
-                sprocNode.Tag = node;
-                node.Tag = sprocNode;
+                found = sproc;
+                sprocNode.Tag = found;
+                found.Tag = sprocNode;
             }
-            return node;
+            return found;
         }
 
         public DBColumn FindOrCreateNode(DBColumn column)
         {
             // A column's node lives under its table's node, so the table node is found or created
             // first. Showing a column therefore always shows its table.
-            DBTable tn = FindOrCreateNode(column.Table);
+            DBTable table = FindOrCreateNode(column.Table);
             // find it if it exists
-            TreeNode tableNode = (TreeNode)tn.Tag;
-            DBColumn node = null;
+            TreeNode tableNode = (TreeNode)table.Tag;
+            DBColumn found = null;
             foreach (TreeNode item in tableNode.Nodes)
             {
                 DBColumn tag = item.Tag as DBColumn;
                 if (tag != null && tag == column)
                 {
-                    node = tag;
+                    found = tag;
                     break;
                 }
             }
-            if (node == null)
+            if (found == null)
             {
                 TreeNode columnNode = new TreeNode(column.Name);
 
@@ -685,10 +676,7 @@ namespace DatabaseAssessmentTool
                 {
                     if (tableNode.Nodes[index].Text.CompareTo(columnNode.Text) > 0)
                     {
-                        int i = index;
-                        if (i < 0)
-                            i = 0;
-                        tableNode.Nodes.Insert(i, columnNode);
+                        tableNode.Nodes.Insert(index, columnNode);
                         isAdded = true;
                         break;
                     }
@@ -696,11 +684,11 @@ namespace DatabaseAssessmentTool
                 if (!isAdded)
                     tableNode.Nodes.Add(columnNode);
 
-                node = column;
-                columnNode.Tag = node;
-                node.Tag = columnNode;
+                found = column;
+                columnNode.Tag = found;
+                found.Tag = columnNode;
             }
-            return node;
+            return found;
         }
         #endregion
 
@@ -937,7 +925,7 @@ namespace DatabaseAssessmentTool
                     DBElement tag = node.Tag as DBElement;
                     if (tag != null)
                     {
-                        foreach (IssueBase issue in ((DBElement)node.Tag).Issues)
+                        foreach (IssueBase issue in tag.Issues)
                         {
                             if (issue.Severity > itemSeverity)
                                 itemSeverity = issue.Severity;
