@@ -12,12 +12,11 @@ namespace DatabaseAssessmentTool.Fixes
             this._existingColumns.Items.Clear();
             this._existingColumns.SelectedIndex = -1;
 
-            int i;
             foreach (var col in issue.Table.Columns.Values)
             {
-                i = _existingColumns.Items.Add(col.Name);
+                int index = _existingColumns.Items.Add(col.Name);
                 if (col.DataType.IsNumericType && _existingColumns.SelectedIndex == -1)
-                    _existingColumns.SelectedIndex = i;
+                    _existingColumns.SelectedIndex = index;
             }
         }
 

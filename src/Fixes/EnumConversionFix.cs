@@ -22,44 +22,44 @@ namespace DatabaseAssessmentTool.Fixes
 
         protected override bool Decide()
         {
-            WizardForm frm = new WizardForm();
-            Issues.EnumTypeIssue info = (Issues.EnumTypeIssue)IssueSource;
-            frm.Text = "Enumeration Creation Wizard";
+            WizardForm wizard = new WizardForm();
+            Issues.EnumTypeIssue issue = (Issues.EnumTypeIssue)IssueSource;
+            wizard.Text = "Enumeration Creation Wizard";
 
-            SelectFromList slect;
-            if (info.Suggestions.Count > 1)
+            SelectFromList selectStep;
+            if (issue.Suggestions.Count > 1)
             {
-                slect = new SelectFromList();
-                slect.Text = "Choose the appropriate enumeration";
-                slect.SummaryFormat = "Type chosen: {0}";
-                slect.StepFinished += new EventHandler(selectEnumeration_StepFinished);
-                slect.List.DisplayMember = "FriendlyName";
-                foreach (EnumTypesTest.EnumerationSuggestion suggest in info.Suggestions)
+                selectStep = new SelectFromList();
+                selectStep.Text = "Choose the appropriate enumeration";
+                selectStep.SummaryFormat = "Type chosen: {0}";
+                selectStep.StepFinished += new EventHandler(selectEnumeration_StepFinished);
+                selectStep.List.DisplayMember = "FriendlyName";
+                foreach (EnumTypesTest.EnumerationSuggestion suggest in issue.Suggestions)
                 {
-                    slect.List.Items.Add(suggest.Name);
+                    selectStep.List.Items.Add(suggest.Name);
                 }
-                frm.Steps.Add(slect);
+                wizard.Steps.Add(selectStep);
             }
-            using (frm)
+            using (wizard)
             {
                 CreateName namePage = new CreateName();
                 namePage.Text = "Choose the new enumeration table name";
                 namePage.SummaryFormat = "Table name: {0}";
-                namePage.ChosenName = info.Reference.Name;
-                frm.Steps.Add(namePage);
+                namePage.ChosenName = issue.Reference.Name;
+                wizard.Steps.Add(namePage);
 
                 _editList = new EditList();
                 _editList.Text = "Edit the enumeration values";
                 _editList.SummaryFormat = "Values: {0}";
-                frm.Steps.Add(_editList);
+                wizard.Steps.Add(_editList);
 
                 // With no suggestions, the distinct sample values and the column's own type seed
                 // the list. With exactly one suggestion, its values are used. With several,
                 // seeding waits until the user picks one.
-                if (info.Suggestions.Count == 0)
+                if (issue.Suggestions.Count == 0)
                 {
-                    _dataType = info.Reference.DataType;
-                    foreach (string value in info.Reference.SampleValues.Keys)
+                    _dataType = issue.Reference.DataType;
+                    foreach (string value in issue.Reference.SampleValues.Keys)
                     {
                         string v = value.Trim();
                         if (!string.IsNullOrEmpty(v))
@@ -68,15 +68,15 @@ namespace DatabaseAssessmentTool.Fixes
                         }
                     }
                 }
-                else if (info.Suggestions.Count == 1)
+                else if (issue.Suggestions.Count == 1)
                 {
-                    _dataType = info.Suggestions[0].DBType;
-                    MakeSuggestedList(info.Suggestions[0]);
+                    _dataType = issue.Suggestions[0].DBType;
+                    MakeSuggestedList(issue.Suggestions[0]);
                 }
 
                 // The wizard's result is only applied on OK. Cancel returns false and leaves
                 // _values empty.
-                if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (wizard.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     _tableName = namePage.ChosenName;
                     foreach (EditList.ListItem item in _editList.Items)
@@ -98,13 +98,13 @@ namespace DatabaseAssessmentTool.Fixes
 
         void selectEnumeration_StepFinished(object sender, EventArgs e)
         {
-            SelectFromList slect = (SelectFromList)sender;
-            Issues.EnumTypeIssue info = (Issues.EnumTypeIssue)IssueSource;
-            foreach (EnumTypesTest.EnumerationSuggestion suggest in info.Suggestions)
+            SelectFromList selectStep = (SelectFromList)sender;
+            Issues.EnumTypeIssue issue = (Issues.EnumTypeIssue)IssueSource;
+            foreach (EnumTypesTest.EnumerationSuggestion suggest in issue.Suggestions)
             {
                 // The list holds the suggestions' names. The first suggestion whose name equals
                 // the selection wins, and the loop stops there.
-                if (suggest.Name == (string)slect.List.SelectedItem)
+                if (suggest.Name == (string)selectStep.List.SelectedItem)
                 {
                     _dataType = suggest.DBType;
                     MakeSuggestedList(suggest);
@@ -143,24 +143,22 @@ namespace DatabaseAssessmentTool.Fixes
 
         protected override void AddScript(SqlScript.SqlScriptWriter writer)
         {
-            Issues.EnumTypeIssue info = (Issues.EnumTypeIssue)IssueSource;
+            Issues.EnumTypeIssue issue = (Issues.EnumTypeIssue)IssueSource;
             string identType = "int";
             string identName = _tableName + "ID";
             string dataName = "Code";
             writer.Actions.Append(Environment.NewLine);
-            writer.Actions.AppendFormat("-- Enumeration Conversion Fix {0}", info.Reference);
+            writer.Actions.AppendFormat("-- Enumeration Conversion Fix {0}", issue.Reference);
             writer.Actions.Append(Environment.NewLine);
-            writer.Actions.AppendFormat("CREATE TABLE [{0}].[{1}] (", info.Reference.Table.Owner, _tableName);
+            writer.Actions.AppendFormat("CREATE TABLE [{0}].[{1}] (", issue.Reference.Table.Owner, _tableName);
             // The surrogate key starts at 1 and steps by 1. Its name is the table name plus "ID",
             // and the same name is reused for the foreign key column.
             writer.Actions.AppendFormat("[{0}] {1} NOT NULL IDENTITY (1, 1),", identName, identType);
-            DBDom.DBColumn c = new DBColumn();
-            c.DataType = _dataType;
-            writer.Actions.AppendFormat("[{0}] {1} NOT NULL ) ON [PRIMARY]", dataName, c.DataType.GetTypeString());
+            writer.Actions.AppendFormat("[{0}] {1} NOT NULL ) ON [PRIMARY]", dataName, _dataType.GetTypeString());
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("GO");
             writer.Actions.Append(Environment.NewLine);
-            writer.Actions.AppendFormat("ALTER TABLE [{0}].[{1}] ADD CONSTRAINT PK_{1} PRIMARY KEY CLUSTERED ({2})", info.Reference.Table.Owner, _tableName, identName);
+            writer.Actions.AppendFormat("ALTER TABLE [{0}].[{1}] ADD CONSTRAINT PK_{1} PRIMARY KEY CLUSTERED ({2})", issue.Reference.Table.Owner, _tableName, identName);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("WITH( STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]");
             writer.Actions.Append(Environment.NewLine);
@@ -170,7 +168,7 @@ namespace DatabaseAssessmentTool.Fixes
             foreach (EditList.ListItem item in _values)
             {
                 writer.Actions.AppendFormat("INSERT INTO [{0}].[{1}] ([{2}]) VALUES ('{3}')",
-                    info.Reference.Table.Owner, _tableName, dataName, EscapeLiteral(item.Current));
+                    issue.Reference.Table.Owner, _tableName, dataName, EscapeLiteral(item.Current));
                 writer.Actions.Append(Environment.NewLine);
             }
             writer.Actions.Append(Environment.NewLine);
@@ -178,14 +176,14 @@ namespace DatabaseAssessmentTool.Fixes
             writer.Actions.Append(Environment.NewLine);
             // The new column allows NULL so it can be added to a table that already has rows,
             // before the UPDATE fills it.
-            writer.Actions.AppendFormat("ALTER TABLE {0} ADD [{1}] {2} NULL", info.Reference.Table, identName, identType);
+            writer.Actions.AppendFormat("ALTER TABLE {0} ADD [{1}] {2} NULL", issue.Reference.Table, identName, identType);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.AppendFormat(
                 "ALTER TABLE [{0}].[{1}] WITH CHECK ADD CONSTRAINT [FK_{1}_{2}] FOREIGN KEY([{3}]) REFERENCES [{0}].[{2}] ([{3}]) ON DELETE NO ACTION",
-                info.Reference.Table.Owner, info.Reference.Table.Name, _tableName, identName);
+                issue.Reference.Table.Owner, issue.Reference.Table.Name, _tableName, identName);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.AppendFormat("ALTER TABLE [{0}].[{1}] CHECK CONSTRAINT [FK_{1}_{2}]",
-                info.Reference.Table.Owner, info.Reference.Table.Name, _tableName, identName);
+                issue.Reference.Table.Owner, issue.Reference.Table.Name, _tableName, identName);
             writer.Actions.Append(Environment.NewLine);
             writer.Actions.Append("GO");
             writer.Actions.Append(Environment.NewLine);
@@ -193,18 +191,18 @@ namespace DatabaseAssessmentTool.Fixes
             // matches a Code exactly, and rows with no match get NULL.
             writer.Actions.AppendFormat(
                 "UPDATE {0} SET {1} = (SELECT {2} FROM [{7}].[{3}] WHERE [{3}].[{4}]=[{5}].[{6}])",
-                info.Reference.Table, identName, identName,
+                issue.Reference.Table, identName, identName,
                 _tableName,
-                dataName, info.Reference.Table.Name,info.Reference.Name, info.Reference.Table.Owner);
+                dataName, issue.Reference.Table.Name,issue.Reference.Name, issue.Reference.Table.Owner);
             writer.Actions.Append(Environment.NewLine);
            
-            if (info.Suggestions.Count == 0)
+            if (issue.Suggestions.Count == 0)
             {
-                foreach (string value in info.Reference.SampleValues.Keys)
+                foreach (string value in issue.Reference.SampleValues.Keys)
                 {
                     CheckOldEnumerationItem(writer, value.Trim(), 
-                        info.Reference.Table, identName, 
-                        info.Reference.Table.Owner, _tableName, identName, dataName, info.Reference);
+                        issue.Reference.Table, identName, 
+                        issue.Reference.Table.Owner, _tableName, identName, dataName, issue.Reference);
                 }
             }
             else if (_suggestion != null)
@@ -215,20 +213,20 @@ namespace DatabaseAssessmentTool.Fixes
                 foreach (string p in parts)
                 {
                     CheckOldEnumerationItem(writer, LookupValue(p),
-                        info.Reference.Table, identName, 
-                        info.Reference.Table.Owner, _tableName, identName, dataName, info.Reference);
+                        issue.Reference.Table, identName, 
+                        issue.Reference.Table.Owner, _tableName, identName, dataName, issue.Reference);
                 }
             }
 
             // The old column is renamed, not dropped, so the Actions script can be run while the
             // data stays recoverable. The drop happens only in the CleanUp script.
-            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'", info.Reference, info.Reference.Name + AppConfig.FixedColumnSuffix);
+            writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'", issue.Reference, issue.Reference.Name + AppConfig.FixedColumnSuffix);
             writer.Actions.Append(Environment.NewLine);
 
             writer.CleanUp.Append(Environment.NewLine);
-            writer.CleanUp.AppendFormat("-- Enumeration Conversion Fix {0}", info.Reference);
+            writer.CleanUp.AppendFormat("-- Enumeration Conversion Fix {0}", issue.Reference);
             writer.CleanUp.Append(Environment.NewLine);
-            writer.CleanUp.AppendFormat("ALTER TABLE {0} DROP COLUMN [{1}]", info.Reference.Table, info.Reference.Name + AppConfig.FixedColumnSuffix);
+            writer.CleanUp.AppendFormat("ALTER TABLE {0} DROP COLUMN [{1}]", issue.Reference.Table, issue.Reference.Name + AppConfig.FixedColumnSuffix);
             writer.CleanUp.Append(Environment.NewLine);
         }
 
@@ -248,18 +246,18 @@ namespace DatabaseAssessmentTool.Fixes
             // A blank value has no lookup row to map to, so it is ignored.
             if (!string.IsNullOrEmpty(item))
             {
-                EditList.ListItem li=null;
-                foreach (EditList.ListItem i in _values)
+                EditList.ListItem renamed = null;
+                foreach (EditList.ListItem listItem in _values)
                 {
                     // The first item that was renamed in the wizard is used. Items left unchanged
                     // were already mapped by the bulk UPDATE, so they produce no statement.
-                    if (i.Original == item && i.Current != item)
+                    if (listItem.Original == item && listItem.Current != item)
                     {
-                        li = i;
+                        renamed = listItem;
                         break;
                     }
                 }
-                if (li != null)
+                if (renamed != null)
                 {
                     writer.Actions.AppendFormat(
                         "UPDATE {0} SET {1} = (SELECT {2} FROM [{3}].[{4}] WHERE [{5}]='{6}') WHERE {7}='{8}'",
@@ -269,7 +267,7 @@ namespace DatabaseAssessmentTool.Fixes
                         refOwner,
                         refTable,
                         refKey,
-                        EscapeLiteral(li.Current),
+                        EscapeLiteral(renamed.Current),
                         oldCol.Name,
                         EscapeLiteral(item));
                     writer.Actions.Append(Environment.NewLine);

@@ -32,18 +32,18 @@ namespace DatabaseAssessmentTool.Fixes
 
         protected override bool Decide()
         {
-            using (ForeignKeyFixConfirmation fK = new ForeignKeyFixConfirmation())
+            using (ForeignKeyFixConfirmation confirmation = new ForeignKeyFixConfirmation())
             {
-                fK.BaseColumn = _baseColumn;
-                fK.RefTable = _refTable;
-                fK.SourceIssue = IssueSource;
-                fK.PrepareToShow();
+                confirmation.BaseColumn = _baseColumn;
+                confirmation.RefTable = _refTable;
+                confirmation.SourceIssue = IssueSource;
+                confirmation.PrepareToShow();
                 // OK with no column chosen, as when the chosen table has no column named like the
                 // key, makes no foreign key.
-                if (fK.ShowDialog() == DialogResult.OK && fK.SelectedColumnName.Length > 0)
+                if (confirmation.ShowDialog() == DialogResult.OK && confirmation.SelectedColumnName.Length > 0)
                 {
                     // The target is set only on OK, and AddScript depends on it.
-                    _refColumn = Database.Tables[fK.SelectedTableName].Columns[fK.SelectedColumnName];
+                    _refColumn = Database.Tables[confirmation.SelectedTableName].Columns[confirmation.SelectedColumnName];
                     return true;
                 }
                 else

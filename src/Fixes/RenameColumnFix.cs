@@ -5,13 +5,13 @@ namespace DatabaseAssessmentTool.Fixes
 {
     public class RenameColumnFix : FixBase
     {
-		public RenameColumnFix(DBDom.DBColumn oldName, string newName)
+		public RenameColumnFix(DBDom.DBColumn column, string newName)
 		{
-			_oldName = oldName;
+			_column = column;
 			_newName = newName;
 		}
 
-		private DBDom.DBColumn _oldName;
+		private DBDom.DBColumn _column;
 
 		private string _newName;
 
@@ -19,15 +19,13 @@ namespace DatabaseAssessmentTool.Fixes
 
         public override bool Implement()
         {
-			System.Collections.Hashtable pvc;
-
 			_database = GetDataAccess();
 
-			pvc = new System.Collections.Hashtable();
-			pvc.Add("@objname", string.Format("[{0}].[{1}].[{2}]", _oldName.Table.Owner, _oldName.Table.Name, _oldName.Name));
-			pvc.Add("@newname", _newName);
-			pvc.Add("@objtype", "COLUMN");
-			_database.CallSproc("sp_rename", pvc);
+			System.Collections.Hashtable parameters = new System.Collections.Hashtable();
+			parameters.Add("@objname", string.Format("[{0}].[{1}].[{2}]", _column.Table.Owner, _column.Table.Name, _column.Name));
+			parameters.Add("@newname", _newName);
+			parameters.Add("@objtype", "COLUMN");
+			_database.CallSproc("sp_rename", parameters);
 
 			return true;
         }
@@ -35,11 +33,9 @@ namespace DatabaseAssessmentTool.Fixes
 
         protected override bool Decide()
         {
-			RenameConfirmation prompt;
-
-            using (prompt = new RenameConfirmation())
+            using (RenameConfirmation prompt = new RenameConfirmation())
 			{
-				prompt.CurrentName = _oldName.Name;
+				prompt.CurrentName = _column.Name;
 				prompt.NewName = _newName;
 
 				if (prompt.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -55,9 +51,9 @@ namespace DatabaseAssessmentTool.Fixes
         protected override void AddScript(SqlScript.SqlScriptWriter writer)
         {
 			writer.Actions.Append(Environment.NewLine);
-			writer.Actions.AppendFormat("-- Rename Column Fix {0}={1}", _oldName, _newName);
+			writer.Actions.AppendFormat("-- Rename Column Fix {0}={1}", _column, _newName);
 			writer.Actions.Append(Environment.NewLine);
-			writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'", Convert.ToString(_oldName).Replace("'", "''"), (_newName ?? string.Empty).Replace("'", "''"));
+			writer.Actions.AppendFormat("EXEC sp_rename @objname='{0}', @newname='{1}', @objtype='COLUMN'", Convert.ToString(_column).Replace("'", "''"), (_newName ?? string.Empty).Replace("'", "''"));
 			writer.Actions.Append(Environment.NewLine);
 		}
     }
