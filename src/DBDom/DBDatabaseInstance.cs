@@ -165,10 +165,9 @@ namespace DatabaseAssessmentTool.DBDom
         /// </summary>
         public void Load(DataSet data)
         {
-            DBTable table;
             foreach (DataRow row in data.Tables["tables"].Rows)
             {
-                table = new DBTable();
+                DBTable table = new DBTable();
                 table.Database = this;
                 table.Owner = row["Owner"].ToString();
                 table.RowCount = row.GetLongValue("rows");
@@ -183,20 +182,20 @@ namespace DatabaseAssessmentTool.DBDom
                     table.PrimaryKey = new DBPrimaryKeyReference();
                     table.PrimaryKey.ID = row.GetLongValue("PKID");
                     table.PrimaryKey.Name = row["PKName"].ToString();
-                    ((DBPrimaryKeyReference)table.PrimaryKey).IsClustered = row.GetBoolValue("IsClustered");
+                    table.PrimaryKey.IsClustered = row.GetBoolValue("IsClustered");
 
                     pkColumnID = Int32.Parse(row["colid"].ToString());
                 }
 
                 DataRow[] columnRows = data.Tables["columns"].Select("TableID=" + table.ID.ToString());
-                foreach (DataRow column in columnRows)
+                foreach (DataRow columnRow in columnRows)
                 {
                     DBColumn c = new DBColumn();
-                    c.DataType = DBColumnType.GetType(column["Type"].ToString(), column.GetIntValue("Size"), column.GetIntValue("Scale"));
-                    c.IsIdentity = column.GetBoolValue("IsIdentity");
-                    c.Name = column["Name"].ToString();
-                    c.ID = column.GetLongValue("ColumnID");
-                    c.IsNullable = column.GetBoolValue("IsNullable");
+                    c.DataType = DBColumnType.GetType(columnRow["Type"].ToString(), columnRow.GetIntValue("Size"), columnRow.GetIntValue("Scale"));
+                    c.IsIdentity = columnRow.GetBoolValue("IsIdentity");
+                    c.Name = columnRow["Name"].ToString();
+                    c.ID = columnRow.GetLongValue("ColumnID");
+                    c.IsNullable = columnRow.GetBoolValue("IsNullable");
                     c.Table = table;
                     table.Columns.Add(c.Name, c);
 
@@ -207,11 +206,11 @@ namespace DatabaseAssessmentTool.DBDom
                         table.PrimaryKey.Column = c;
                     }
 
-                    if (!column.IsNull("FKTable"))
+                    if (!columnRow.IsNull("FKTable"))
                     {
                         c.ForeignKey = new DBKeyReference();
-                        c.ForeignKey.ID = column.GetLongValue("FKTable");
-                        c.ForeignKey.Name = column["ForeignKey"].ToString();
+                        c.ForeignKey.ID = columnRow.GetLongValue("FKTable");
+                        c.ForeignKey.Name = columnRow["ForeignKey"].ToString();
                         // The reference name is read as "table.column"; the split is at the first
                         // dot.
                         var dotIndex = c.ForeignKey.Name.IndexOf('.');
@@ -232,13 +231,13 @@ namespace DatabaseAssessmentTool.DBDom
                     String tableName = String.Format("{0}_{1}", "tableSampleData", c);
                     if (data.Tables.Contains(tableName))
                     {
-                        foreach (DataRow r in data.Tables[tableName].Rows)
+                        foreach (DataRow sampleRow in data.Tables[tableName].Rows)
                         {
                             // Null sample values are skipped; each value maps to its occurrence
                             // count, and a repeated value throws.
-                            if (!r.IsNull("Value"))
+                            if (!sampleRow.IsNull("Value"))
                             {
-                                c.SampleValues.Add(r["Value"].ToString(), r.GetLongValue("Count"));
+                                c.SampleValues.Add(sampleRow["Value"].ToString(), sampleRow.GetLongValue("Count"));
                             }
                         }
                     }
@@ -247,9 +246,9 @@ namespace DatabaseAssessmentTool.DBDom
 
             // Second pass resolves foreign keys to tables loaded after the referencing one; a
             // target still missing throws.
-            foreach (DBTable loadedTable in this._tables.Values)
+            foreach (DBTable table in this._tables.Values)
             {
-                foreach (DBColumn column in loadedTable.Columns.Values)
+                foreach (DBColumn column in table.Columns.Values)
                 {
                     if (column.ForeignKey != null && column.ForeignKey.Column == null)
                     {

@@ -209,7 +209,7 @@ namespace DatabaseAssessmentTool.Tests
 
 							ReportIssue(issue);
 						}
-						else if ((((float)column.SampleValues.Count) / ((float)sampleCount)) < AppConfig.CustomEnumThreshold)
+						else if (((float)column.SampleValues.Count / sampleCount) < AppConfig.CustomEnumThreshold)
 						{
 							IssueBase issue = new EnumTypeIssue(column, "Field data appears to be an enumeration.",
 								IssueBase.IssueSeverity.Intermediate,

@@ -24,15 +24,15 @@ namespace DatabaseAssessmentTool.Tests
         {
             foreach (DBTable table in DatabaseInstance.Tables.Values)
             {
-                int r = 0;
+                int foreignKeys = 0;
                 foreach(DBColumn col in table.Columns.Values)
                 {
                     if(col.ForeignKey != null)
                     {
-                        r++;
+                        foreignKeys++;
                     }
                 }
-                if (r > 1)
+                if (foreignKeys > 1)
                 {
                     // The collection is keyed by the referenced column's text and shared across
                     // all foreign keys of this table. A loop is reported when the walk reaches a
@@ -74,9 +74,9 @@ namespace DatabaseAssessmentTool.Tests
                         sb.Append(Environment.NewLine);
                         // Links are listed in dictionary enumeration order, followed by the link
                         // that closes the loop.
-                        foreach (DBColumn colu in references.Values)
+                        foreach (DBColumn link in references.Values)
                         {
-                            sb.AppendFormat("{0}{1}", colu, Environment.NewLine);
+                            sb.AppendFormat("{0}{1}", link, Environment.NewLine);
                         }
                         sb.AppendFormat("{0}{1}", col, Environment.NewLine);
                         sb.Append(Environment.NewLine);

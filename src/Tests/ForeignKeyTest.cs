@@ -17,8 +17,7 @@ namespace DatabaseAssessmentTool.Tests
 
         public override void RunTest()
         {
-            DBDom.DBDatabaseInstance inst;
-            inst = this.DatabaseInstance;
+            DBDom.DBDatabaseInstance inst = this.DatabaseInstance;
             foreach (var tbl in inst.Tables.Values)
             {
                 foreach (var col in tbl.Columns.Values)

@@ -98,7 +98,6 @@ namespace DatabaseAssessmentTool.Tests
 						break;
 						
 					case "AssignmentStatement":
-						StoredProcedure.AssignmentStatement assignment = (StoredProcedure.AssignmentStatement)parent;
 						break;
 				}
 			}

@@ -391,7 +391,7 @@ namespace DatabaseAssessmentTool.DBDom.StoredProcedure
             do
             {
                 Expression column;
-                if (Is("*")) { _position++; column = new ColumnReferenceExpression(); ((ColumnReferenceExpression)column).Source = "*"; }
+                if (Is("*")) { _position++; ColumnReferenceExpression all = new ColumnReferenceExpression(); all.Source = "*"; column = all; }
                 else column = ParseExpression();
                 query.Columns.Add(column);
                 query.AddChild(column);

@@ -65,16 +65,16 @@ namespace Library.Net.Data
             if(args.Count > 0)
             {
                 sb.Append("(");
-                bool fa = false;
+                bool isAfterFirst = false;
                 foreach (string key in args.Keys)
                 {
-                    if (fa)
+                    if (isAfterFirst)
                     {
                         sb.Append(", ");
                     }
                     else
                     {
-                        fa = true;
+                        isAfterFirst = true;
                     }
                     sb.AppendFormat("{0} = {1}", key, args[key]);
                 }
