@@ -1127,7 +1127,6 @@ namespace DatabaseAssessmentTool
             _resultsTree.ShowRootLines = false;
             _resultsTree.Size = new Size(275, 449);
             _resultsTree.TabIndex = 4;
-            _resultsTree.AfterSelect += new TreeViewEventHandler(_resultsTree_AfterSelect);
             // 
             // _treeImages
             // 
